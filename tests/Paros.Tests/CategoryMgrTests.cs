@@ -18,9 +18,8 @@ namespace Paros.Tests
 
         TreeNode Node(int id, params TreeNode[] children)
         {
-            var node = new TreeNode(mgr.GetItem(id).CategoryName, children);
-            node.Tag = mgr.GetItem(id);
-            return node;
+            var item = mgr.GetItem(id);
+            return new TreeNode(item.CategoryName, children) { Tag = item };
         }
 
         [Fact]

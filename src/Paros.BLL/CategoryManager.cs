@@ -205,6 +205,7 @@ namespace Paros.BLL
             return ret;
 		}
 
+		//delete the category and those directly under it; deleteRecursive goes on down the child nodes
 		public void DeleteCategory(TreeNode node, bool deleteRecursive) 
 		{
 			CategoryItem cat = node.Tag as CategoryItem;

@@ -29,19 +29,18 @@ namespace Paros.BLL
             var item = new CategoryItem();
             if (row == null)
                 return item;
+
+            item.CategoryName = row["Name"].ToString();
+            item.CategoryID = Convert.ToInt32(row["ID"]);
+            item.CategoryDescription = row["Description"].ToString();
+            item.Count = Convert.ToInt32(row["count"]);
+
+            if (row["Parent"] != null && !row["Parent"].Equals(DBNull.Value)) 
             {
-                item.CategoryName = row["Name"].ToString();
-                item.CategoryID = Convert.ToInt32(row["ID"]);
-                item.CategoryDescription = row["Description"].ToString();
-                item.Count = Convert.ToInt32(row["count"]);
-
-                if (row["Parent"] != null && !row["Parent"].Equals(DBNull.Value)) 
-                {
-                    item.CategoryParent = Convert.ToInt32(row["Parent"]);
-                }
-
-                return item;
+                item.CategoryParent = Convert.ToInt32(row["Parent"]);
             }
+
+            return item;
         }
 
         public DataTable GetCategoriesByParentId(int parentId)

@@ -133,7 +133,6 @@ namespace Paros.BLL
 
 		public int InsertCategory(int parentId, string name)
         {
-            int ret = -1;
             DbParameter[] parameters = {
              DBFactory.Instance.CreateParameter(),	
              DBFactory.Instance.CreateParameter()			                                      
@@ -144,13 +143,11 @@ namespace Paros.BLL
             parameters[1].ParameterName = "@parent";
             parameters[1].Value = parentId;
 
-            ret = Convert.ToInt32((factory.ExecuteScalar(SqlInsertCategory, parameters)));
-            return ret;
+            return Convert.ToInt32(factory.ExecuteScalar(SqlInsertCategory, parameters));
         }
 
         public int UpdateCategory(int id, int pid)
         {
-            int ret = -1;
             DbParameter[] parameters = {
              DBFactory.Instance.CreateParameter(),	
              DBFactory.Instance.CreateParameter()			                                      
@@ -161,8 +158,7 @@ namespace Paros.BLL
             parameters[1].ParameterName = "@pid";
             parameters[1].Value = pid;
 
-            ret = Convert.ToInt32((factory.ExecuteScalar(SqlUpdateCategoryParent, parameters)));
-            return ret;
+            return Convert.ToInt32(factory.ExecuteScalar(SqlUpdateCategoryParent, parameters));
         }
 
         public int UpdateCategory(TreeNode node, string newValue)
@@ -187,7 +183,7 @@ namespace Paros.BLL
                     parameters[1].ParameterName = "@parent";
                     parameters[1].Value = cat.CategoryID;
 
-                    ret = Convert.ToInt32((factory.ExecuteScalar(SqlInsertCategory, parameters)));
+                    ret = Convert.ToInt32(factory.ExecuteScalar(SqlInsertCategory, parameters));
                 }
                 else if (node.Tag != null && node.Text != newValue)
                 {
@@ -198,7 +194,7 @@ namespace Paros.BLL
                     parameters[1].ParameterName = "@id";
                     parameters[1].Value = cat.CategoryID;
 
-                    ret = Convert.ToInt32((factory.ExecuteScalar(SqlUpdateCategory, parameters)));
+                    ret = Convert.ToInt32(factory.ExecuteScalar(SqlUpdateCategory, parameters));
                 }
             }
             return ret;

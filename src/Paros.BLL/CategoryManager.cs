@@ -33,7 +33,7 @@ namespace Paros.BLL
             item.CategoryName = row["Name"].ToString();
             item.CategoryID = Convert.ToInt32(row["ID"]);
             item.CategoryDescription = row["Description"].ToString();
-            item.Count = Convert.ToInt32(row["count"]);
+            item.Count = Convert.ToInt32(row["Count"]);
 
             if (row["Parent"] != null && !row["Parent"].Equals(DBNull.Value)) 
             {
